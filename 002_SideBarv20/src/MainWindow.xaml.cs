@@ -56,6 +56,9 @@ namespace SideBar_v2._0
                 ToggleDisplay(true);
             }
 
+            // Wired here, not in XAML: Minimum="1" moves the slider's value while the XAML loads,
+            // before _programData is set.
+            sliderOpacity.ValueChanged += sliderOpacity_ValueChanged;
             SetProgramDefaults();
 
             _calendarTimer.Elapsed += _calendarTimer_Elapsed;

@@ -284,7 +284,7 @@ namespace SideBar_v2._0
 
         private void TextBlock_MouseUp_1(object sender, MouseButtonEventArgs e)
         {
-            Process.Start(Environment.SystemDirectory + @"\notepad.exe", Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\TennisFreak Applications\SideBar\ProgramData.xml");
+            Process.Start(Environment.SystemDirectory + @"\notepad.exe", Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\DrataDor Applications\SideBar\ProgramData.xml");
         }
 
         private void txtGroupName_MouseEnter(object sender, MouseEventArgs e)

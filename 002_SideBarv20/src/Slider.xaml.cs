@@ -21,6 +21,9 @@ namespace SideBar_v2._0
 
             _programData = programData;
             DataContext = _programData;
+            // Wired here, not in XAML: Minimum="1" moves the slider's value while the XAML loads,
+            // before _programData is set.
+            sliderOpacity.ValueChanged += sliderOpacity_ValueChanged;
             sliderOpacity.Value = _programData.WindowOpacity * 100;
         }
 
