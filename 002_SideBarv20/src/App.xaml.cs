@@ -36,9 +36,9 @@ namespace SideBar_v2._0
             if (MessageBoxResult.Yes == MessageBox.Show("An unhandled exception occured. Would you like to report the error?", "Sorry", MessageBoxButton.YesNo, MessageBoxImage.Warning))
             {
                 string body = e.Exception.ToString();
-                // The trace is URL-encoded to fit in the mailto query, which turns spaces into
-                // '+', and is then HTML-encoded.
-                body = HttpUtility.UrlEncode(body);
+                // The trace is URL-encoded to fit in the mailto query, with spaces as %20, since
+                // mail clients do not read '+' as a space, and is then HTML-encoded.
+                body = HttpUtility.UrlEncode(body).Replace("+", "%20");
                 body = HttpUtility.HtmlEncode(body);
                 // Starting a mailto address hands it to the system's default mail handler.
                 Process.Start(String.Format("mailto:help@desk.example?subject=SideBar Unhandled Error&Content-Type=text/html&body={0}", body));

@@ -52,7 +52,8 @@ namespace SideBar_v2._0
             {
                 if (e.Uri.Fragment.Contains("access_token"))
                 {
-                    var token = e.Uri.Fragment.Remove(0, 14);
+                    // The fragment holds further form-encoded fields after the token.
+                    var token = Uri.UnescapeDataString(e.Uri.Fragment.Remove(0, 14).Split('&')[0]);
                     _programData.AuthenticationToken = token;
                     DialogResult = true;
                     this.Close();
@@ -60,7 +61,7 @@ namespace SideBar_v2._0
 
                 if (e.Uri.Query.Contains("?code="))
                 {
-                    var code = e.Uri.Query.Remove(0, 6);
+                    var code = e.Uri.Query.Remove(0, 6).Split('&')[0];
                     TokenResponse tokens = ((MicrosoftCalendarProvider)_calendarProvider).GetTokens(code, false);
                     _programData.AuthenticationToken = tokens.access_token;
                     _programData.RefreshToken = tokens.refresh_token;

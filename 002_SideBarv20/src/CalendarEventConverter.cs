@@ -11,6 +11,7 @@ namespace SideBar_v2._0
     {
         static public List<Timer> _eventTimers;
         static public List<Reminder> _reminders;
+        static private readonly object _timersLock = new object();
 
         static public void SetCalendarEvents(ProgramData programData, System.Windows.Controls.Calendar calendar)
         {
@@ -131,23 +132,26 @@ namespace SideBar_v2._0
         private static void CreateCalendarReminders(List<Reminder> reminders)
         {
             DisposeOfReminderTimers();
-            if (reminders != null && reminders.Count > 0)
+            lock (_timersLock)
             {
-                _eventTimers = new List<Timer>();
-                _reminders = reminders;
-
-                foreach (var reminder in reminders)
+                if (reminders != null && reminders.Count > 0)
                 {
-                    try
-                    {
-                        Timer t = new Timer(reminder.Delay);
-                        t.Elapsed += t_Elapsed;
-                        t.Start();
-                        _eventTimers.Add(t);
-                    }
-                    catch
-                    {
+                    _eventTimers = new List<Timer>();
+                    _reminders = reminders;
 
+                    foreach (var reminder in reminders)
+                    {
+                        try
+                        {
+                            Timer t = new Timer(reminder.Delay);
+                            t.Elapsed += t_Elapsed;
+                            t.Start();
+                            _eventTimers.Add(t);
+                        }
+                        catch
+                        {
+
+                        }
                     }
                 }
             }
@@ -157,10 +161,13 @@ namespace SideBar_v2._0
         {
             double timerInterval = ((Timer)sender).Interval;
             ((Timer)sender).Dispose();
-            _eventTimers.Remove((Timer)sender);
+            lock (_timersLock)
+                _eventTimers.Remove((Timer)sender);
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                var r = _reminders.Single(s => s.Delay == timerInterval);
+                // Reminders may share a delay: each timer takes the next one and removes it.
+                var r = _reminders.First(s => s.Delay == timerInterval);
+                _reminders.Remove(r);
                 var reminder = new EventReminder(r, MainWindow._programData);
                 reminder.Show();
             }));
@@ -168,11 +175,14 @@ namespace SideBar_v2._0
 
         private static void DisposeOfReminderTimers()
         {
-            if (_eventTimers != null)
+            lock (_timersLock)
             {
-                foreach (var timer in _eventTimers)
+                if (_eventTimers != null)
                 {
-                    timer.Dispose();
+                    foreach (var timer in _eventTimers)
+                    {
+                        timer.Dispose();
+                    }
                 }
             }
         }

@@ -121,21 +121,24 @@ namespace SideBar_v2._0
 			try
 			{
 				command.CommandText = "SELECT moz_bookmarks.title,moz_places.url FROM moz_bookmarks LEFT JOIN moz_places WHERE moz_bookmarks.fk = moz_places.id AND moz_bookmarks.title != 'null' AND moz_places.url LIKE '%http%';";
-				SQLiteDataReader reader = command.ExecuteReader();
-				while (reader.Read())
+				using (SQLiteDataReader reader = command.ExecuteReader())
 				{
-					Console.WriteLine(reader["url"]);
-					groupItems.Add(new GroupItem
+					while (reader.Read())
 					{
+						Console.WriteLine(reader["url"]);
+						groupItems.Add(new GroupItem
+						{
 
-						Name = reader["title"].ToString(),
-						Path = reader["url"].ToString()
-					});
+							Name = reader["title"].ToString(),
+							Path = reader["url"].ToString()
+						});
+					}
 				}
 			}
 			finally
 			{
-				// close the connection:
+				// dispose of the command and close the connection:
+				command.Dispose();
 				connection.Close();
 			}
 		}
@@ -152,7 +155,7 @@ namespace SideBar_v2._0
 				if (fav.EndsWith(".url"))
 				{
 					// Individual URL file
-					string urlText = System.IO.File.OpenText(fav).ReadToEnd();
+					string urlText = System.IO.File.ReadAllText(fav);
 					string favName = fav.Substring(fav.LastIndexOf('\\') + 1,
 					fav.LastIndexOf('.') - (fav.LastIndexOf('\\') + 1));
 					string url = urlText.Substring(urlText.LastIndexOf("URL=") + 4);
@@ -187,7 +190,9 @@ namespace SideBar_v2._0
 		private void CreateGoogleChromeBookmarks(ObservableCollection<GroupItem> groupItems)
 		{
 			DataContractJsonSerializer deserializedUser = new DataContractJsonSerializer(typeof(Bookmark_Classes.RootObject));
-			Bookmark_Classes.RootObject path = (Bookmark_Classes.RootObject)deserializedUser.ReadObject(File.OpenRead(string.Format(@"C:\users\{0}\appdata\local\google\chrome\user data\default\bookmarks", System.Environment.UserName)));
+			Bookmark_Classes.RootObject path;
+			using (FileStream stream = File.OpenRead(string.Format(@"C:\users\{0}\appdata\local\google\chrome\user data\default\bookmarks", System.Environment.UserName)))
+				path = (Bookmark_Classes.RootObject)deserializedUser.ReadObject(stream);
 
 			if (path.roots != null && path.roots.bookmark_bar != null)
 			{

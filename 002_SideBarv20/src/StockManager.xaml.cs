@@ -34,9 +34,9 @@ namespace SideBar_v2._0
             _programData.Stocks.Clear();
             foreach (string symbol in txtTickerSymbols.Text.Split(','))
             {
-                if (!string.IsNullOrEmpty(symbol))
+                if (!string.IsNullOrWhiteSpace(symbol))
                 {
-                    _programData.Stocks.Add(new Stock { Symbol = symbol });
+                    _programData.Stocks.Add(new Stock { Symbol = symbol.Trim() });
                 }
             }
             Close();
