@@ -7,7 +7,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -95,9 +94,9 @@ namespace SideBar_v2._0
 
                 _group.Items.Add(_item);
 
-                // This parses to double.NaN, and a NaN Height makes WPF size the panel to its
-                // content, so it grows to show the new item.
-                _parentStack.Height = double.Parse("NaN", CultureInfo.InvariantCulture);
+                // A NaN Height makes WPF size the panel to its content, so it grows to show the new
+                // item.
+                _parentStack.Height = double.NaN;
             }
             else
             {

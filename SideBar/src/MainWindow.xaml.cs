@@ -260,7 +260,7 @@ namespace SideBar_v2._0
 
         private void newTitle_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            ((((sender as System.Windows.Controls.TextBlock).Parent as System.Windows.Controls.DockPanel).Parent as StackPanel)).Height = Double.Parse("NaN", System.Globalization.CultureInfo.InvariantCulture);
+            ((((sender as System.Windows.Controls.TextBlock).Parent as System.Windows.Controls.DockPanel).Parent as StackPanel)).Height = double.NaN;
         }
 
         private void txtAddGroupItem_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -783,7 +783,7 @@ namespace SideBar_v2._0
                 }
                 else
                 {
-                    this.mainCalendar.Height = Double.Parse("NaN", System.Globalization.CultureInfo.InvariantCulture);
+                    this.mainCalendar.Height = double.NaN;
                     this.mainCalendar.Margin = new Thickness(22, screen.Bounds.Height - 220, 0, 0);
                     button.Margin = new Thickness(24, screen.Bounds.Height - 215, 0, 0);
                 }
@@ -794,7 +794,7 @@ namespace SideBar_v2._0
                 {
                     this.mainCalendar.Visibility = System.Windows.Visibility.Visible;
                     this.btnDate.Visibility = System.Windows.Visibility.Collapsed;
-                    this.mainCalendar.Height = Double.Parse("NaN", System.Globalization.CultureInfo.InvariantCulture);
+                    this.mainCalendar.Height = double.NaN;
                     this.mainCalendar.Margin = new Thickness(22, screen.Bounds.Height - 220, 0, 0);
                     this.mainCalendar.DisplayMode = System.Windows.Controls.CalendarMode.Month;
                     button.Margin = new Thickness(24, screen.Bounds.Height - 215, 0, 0);
