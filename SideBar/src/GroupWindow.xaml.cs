@@ -189,26 +189,26 @@ namespace SideBar_v2._0
 
 		private void CreateGoogleChromeBookmarks(ObservableCollection<GroupItem> groupItems)
 		{
-			DataContractJsonSerializer deserializedUser = new DataContractJsonSerializer(typeof(Bookmark_Classes.RootObject));
-			Bookmark_Classes.RootObject path;
+			DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(Bookmark_Classes.RootObject));
+			Bookmark_Classes.RootObject bookmarks;
 			using (FileStream stream = File.OpenRead(string.Format(@"C:\users\{0}\appdata\local\google\chrome\user data\default\bookmarks", System.Environment.UserName)))
-				path = (Bookmark_Classes.RootObject)deserializedUser.ReadObject(stream);
+				bookmarks = (Bookmark_Classes.RootObject)serializer.ReadObject(stream);
 
-			if (path.roots != null && path.roots.bookmark_bar != null)
+			if (bookmarks.roots != null && bookmarks.roots.bookmark_bar != null)
 			{
-				if (path.roots.bookmark_bar.children != null && path.roots.bookmark_bar.children.Count > 0)
+				if (bookmarks.roots.bookmark_bar.children != null && bookmarks.roots.bookmark_bar.children.Count > 0)
 				{
-					this.CreateGroupItems(path.roots.bookmark_bar.children, groupItems);
+					this.CreateGroupItems(bookmarks.roots.bookmark_bar.children, groupItems);
 				}
 
-				if (path.roots.other.children != null && path.roots.other.children.Count > 0)
+				if (bookmarks.roots.other.children != null && bookmarks.roots.other.children.Count > 0)
 				{
-					this.CreateGroupItems(path.roots.other.children, groupItems);
+					this.CreateGroupItems(bookmarks.roots.other.children, groupItems);
 				}
 
-				if (path.roots.synced.children != null && path.roots.synced.children.Count > 0)
+				if (bookmarks.roots.synced.children != null && bookmarks.roots.synced.children.Count > 0)
 				{
-					this.CreateGroupItems(path.roots.synced.children, groupItems);
+					this.CreateGroupItems(bookmarks.roots.synced.children, groupItems);
 				}
 			}
 		}
