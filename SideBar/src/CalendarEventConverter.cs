@@ -22,7 +22,7 @@ namespace SideBar_v2._0
                     break;
 
                 case CalendarLink.Microsoft:
-                    GetMicrosoftcalendarEvents(programData, calendar);
+                    GetMicrosoftCalendarEvents(programData, calendar);
                     break;
 
                 case CalendarLink.Outlook:
@@ -52,7 +52,7 @@ namespace SideBar_v2._0
             DisposeOfReminderTimers();
         }
 
-        private static void GetMicrosoftcalendarEvents(ProgramData programData, System.Windows.Controls.Calendar calendar)
+        private static void GetMicrosoftCalendarEvents(ProgramData programData, System.Windows.Controls.Calendar calendar)
         {
             var calendarEvents = new MicrosoftCalendarProvider();
             if (string.IsNullOrEmpty(programData.AuthenticationToken))
