@@ -52,11 +52,11 @@ namespace SideBar_v2._0
             clrpkrGroupBackground.SelectedColor = (Color)ColorConverter.ConvertFromString(_programData.GroupBackgroundColor);
             clrpkrCalendarBackground.SelectedColor = (Color)ColorConverter.ConvertFromString(_programData.CalendarBackgroundColor);
 
-            ApplicationList.ItemsSource = _programData.Groups;
+            GroupsList.ItemsSource = _programData.Groups;
 
-            DragDropManager.AddDragInitializeHandler(ApplicationList, OnDragInitialize);
-            DragDropManager.AddGiveFeedbackHandler(ApplicationList, OnGiveFeedback);
-            DragDropManager.AddDropHandler(ApplicationList, OnDrop);
+            DragDropManager.AddDragInitializeHandler(GroupsList, OnDragInitialize);
+            DragDropManager.AddGiveFeedbackHandler(GroupsList, OnGiveFeedback);
+            DragDropManager.AddDropHandler(GroupsList, OnDrop);
         }
 
         private void OnDragInitialize(object sender, DragInitializeEventArgs args)
@@ -71,7 +71,7 @@ namespace SideBar_v2._0
             args.DragVisual = new ContentControl()
             {
                 Content = data,
-                ContentTemplate = GroupsGrid.Resources["ApplicationTemplate"] as DataTemplate,
+                ContentTemplate = GroupsGrid.Resources["GroupTemplate"] as DataTemplate,
             };
         }
 
@@ -88,8 +88,8 @@ namespace SideBar_v2._0
 
             if (target.GetType() == typeof(Group))
             {
-                int fromIndex = ApplicationList.Items.IndexOf(data);
-                int toIndex = ApplicationList.Items.IndexOf(target);
+                int fromIndex = GroupsList.Items.IndexOf(data);
+                int toIndex = GroupsList.Items.IndexOf(target);
 
                 if (fromIndex < toIndex)
                 {
@@ -282,7 +282,7 @@ namespace SideBar_v2._0
             }
         }
 
-        private void TextBlock_MouseUp_1(object sender, MouseButtonEventArgs e)
+        private void tbSettingsFile_MouseUp(object sender, MouseButtonEventArgs e)
         {
             Process.Start(Environment.SystemDirectory + @"\notepad.exe", Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\DrataDor Applications\SideBar\ProgramData.xml");
         }
