@@ -212,7 +212,7 @@ namespace SideBar_v2._0
 
         private void ticker_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            String ticker = (sender as System.Windows.Controls.TextBlock).Text.ToString();
+            String ticker = (sender as System.Windows.Controls.TextBlock).Text;
             string path = string.Empty;
             switch (_programData.FinanceLinkType)
             {
@@ -644,7 +644,6 @@ namespace SideBar_v2._0
                             try
                             {
                                 int indx = pageCode.IndexOf(energy.Name);
-                                string s = pageCode.Substring(indx, 800);
                                 int startPos = pageCode.Substring(indx, 800).IndexOf("data-type=\"value\">") + 18;
                                 int nextPos = pageCode.Substring(indx, 800).IndexOf("</td>", pageCode.Substring(indx, 800).IndexOf("data-type=\"value\">"));
                                 energy.Price = "$ " + pageCode.Substring(indx, 800).Substring(startPos, nextPos - startPos);

@@ -25,7 +25,7 @@ namespace SideBar_v2._0
                 }
                 txtTickerSymbols.CaretIndex = int.MaxValue;
             }
-            cbxFinanceSite.ItemsSource = (FinanceLink[])Enum.GetValues(typeof(FinanceLink));
+            cbxFinanceSite.ItemsSource = Enum.GetValues(typeof(FinanceLink));
             cbxFinanceSite.SelectedValue = _programData.FinanceLinkType;
         }
 
